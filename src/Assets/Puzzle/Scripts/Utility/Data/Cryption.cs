@@ -47,8 +47,8 @@ namespace Assets.Puzzle.Scripts.Utility.Data
         }
 
         /// <summary>
-        /// Expects the layout produced by Encrypt. If the stored lengths run past the end of the
-        /// data, ReadBytes returns fewer bytes, and setting Key or IV then fails on a bad size.
+        /// Expects the layout produced by Encrypt. A packet cut short throws: reading a length
+        /// past the end does, and so does a ciphertext block shorter than its stored length.
         /// </summary>
         public static byte[] Decrypt(byte[] packedData) {
             byte[] data;
@@ -59,6 +59,9 @@ namespace Assets.Puzzle.Scripts.Utility.Data
                 byte[] encryptedIv = reader.ReadBytes(encryptedIvLen);
                 int cipherLen = reader.ReadInt32();
                 byte[] cipher = reader.ReadBytes(cipherLen);
+                if (cipher.Length < cipherLen) {
+                    throw new EndOfStreamException();
+                }
 
                 using (var myRijndael = new RijndaelManaged()) {
                     myRijndael.Key = encryptedKey;
