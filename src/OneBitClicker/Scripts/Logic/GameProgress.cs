@@ -246,7 +246,8 @@ namespace OneBitClicker.Scripts.Logic
 			{
 				PlayerState = new PlayerState(),
 				TownState = GameProgress.TownState.New,
-				Resources = new float[Enum.GetValues(typeof(ResourceTypes)).Length],
+				// Indexed by ResourceTypes: a new town starts with its level-1 population of 3.
+				Resources = new float[] { 0f, 0f, 3f, 0f, 0f },
 				ToolsLevels = NewToolLevels,
 			};
 			/// <summary>
