@@ -70,6 +70,19 @@ namespace OneBitClicker.Tests
 		}
 
 		[Test]
+		public void TheTitleFollowsThePopulation()
+		{
+			float population = Value(ResourceTypes.Population);
+			SetValue(ResourceTypes.Population, 25);
+			Assert.That(TitleTable.Instance.GetTitle(), Is.EqualTo("FARMER"));
+			SetValue(ResourceTypes.Population, 26);
+			Assert.That(TitleTable.Instance.GetTitle(), Is.EqualTo("BARON"));
+			SetValue(ResourceTypes.Population, 500);
+			Assert.That(TitleTable.Instance.GetTitle(), Is.EqualTo("EMPEROR"));
+			SetValue(ResourceTypes.Population, population);
+		}
+
+		[Test]
 		public void ToolUpgradePaysEveryCostOrNothing()
 		{
 			var tool = new Tool(ResourceTypes.Wood, f => f);

@@ -9,6 +9,8 @@ namespace OneBitClicker.Scripts.Logic {
 		private Player _player;
 		[SerializeField]
 		private BonusGame _bonusGame;
+		[SerializeField, Tooltip("base address of update.php and highscore.php")]
+		private string _serverUrl = "http://www.highscores.example/logging/kc/";
 		private string _id;
 		private ResourceManager _resourceManager;
 		private ToolsManager _toolsManager;
@@ -79,7 +81,7 @@ namespace OneBitClicker.Scripts.Logic {
 			WWW www = null;
 			try
 			{
-				www = new WWW("http://www.highscores.example/logging/kc/update.php", form);
+				www = new WWW(_serverUrl + "update.php", form);
 			}
 			catch (Exception exception)
 			{
@@ -109,7 +111,7 @@ namespace OneBitClicker.Scripts.Logic {
 			WWW www = null;
 			try
 			{
-				www = new WWW("http://www.highscores.example/logging/kc/highscore.php", form);
+				www = new WWW(_serverUrl + "highscore.php", form);
 			}
 			catch (Exception exception)
 			{
