@@ -84,14 +84,21 @@ namespace OneBitClicker.Tests
 			using (Process game = Start("ExampleGame", NewDataFolder(), new[] { "--highscores", HighscoreUrl(FreePort()) }, errors))
 			{
 				game.StandardInput.WriteLine("click MainButton");
-				Thread.Sleep(3000);
+				for (var watch = Stopwatch.StartNew(); watch.Elapsed < TimeSpan.FromSeconds(15) && !Logged(game, errors); Thread.Sleep(250))
+				{
+				}
 				game.StandardInput.WriteLine("click FoodGather");
 				Assert.That(Show(game), Does.Contain("FoodProgressText \"1/10\""));
 				game.Kill();
-				lock (game)
-				{
-					Assert.That(errors.ToString(), Does.Contain("download error: Connection refused"));
-				}
+				Assert.That(Logged(game, errors), Is.True);
+			}
+		}
+
+		private static bool Logged(Process game, StringBuilder errors)
+		{
+			lock (game)
+			{
+				return errors.ToString().Contains("download error: Connection refused");
 			}
 		}
 	}

@@ -63,7 +63,6 @@ namespace UnityEngine
 	public enum NetworkReachability
 	{
 		NotReachable,
-		ReachableViaCarrierDataNetwork,
 		ReachableViaLocalAreaNetwork,
 	}
 
@@ -174,8 +173,6 @@ namespace UnityEngine
 	/// </summary>
 	public static class Debug
 	{
-		public static void Log(object message) => Console.Error.WriteLine(message);
-
 		public static void LogWarning(object message) => Console.Error.WriteLine("warning: " + message);
 
 		public static void LogError(object message) => Console.Error.WriteLine("error: " + message);
@@ -225,8 +222,6 @@ namespace UnityEngine
 		}
 
 		public static Vector2 zero => new Vector2(0, 0);
-
-		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
 
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:0.##},{1:0.##})", x, y);
 	}
