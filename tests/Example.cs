@@ -103,9 +103,12 @@ namespace OneBitClicker.Tests
 			game.StandardInput.WriteLine("show");
 			var screen = new StringBuilder();
 			string line;
-			while ((line = game.StandardOutput.ReadLine()) != null && screen.AppendLine(line) != null && !line.StartsWith("system cursor"))
+			do
 			{
+				line = game.StandardOutput.ReadLine();
+				screen.AppendLine(line);
 			}
+			while (line != null && !line.StartsWith("system cursor"));
 			return screen.ToString();
 		}
 	}

@@ -71,7 +71,8 @@ namespace OneBitClicker.Example
 					}
 					break;
 				case "wait":
-					for (float time = 0; time < float.Parse(command[1], CultureInfo.InvariantCulture); time += frame)
+					float seconds = float.Parse(command[1], CultureInfo.InvariantCulture);
+					for (float time = 0; time < seconds; time += frame)
 					{
 						Host.Frame(frame);
 					}
