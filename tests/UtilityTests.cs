@@ -7,6 +7,7 @@ using Assets.Puzzle.Scripts.Utility;
 using Assets.Puzzle.Scripts.Utility.Data;
 using NUnit.Framework;
 using UnityEngine;
+using UnityHost;
 
 namespace OneBitClicker.Tests
 {
@@ -116,16 +117,21 @@ namespace OneBitClicker.Tests
 		public void PoolManagerMakesTheScenesPoolsAndAddsRemovesAndDestroysByPoolOrName()
 		{
 			GameObject prefab = Prefab();
-			var scene = new GameObject("PoolManager");
-			scene.SetActive(false);
-			var manager = scene.AddComponent<PoolManager>();
-			typeof(PoolManager).GetField("_toInstantiate", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, new[]
+			PoolManager Scene()
 			{
-				new PoolData { Name = "balls", Prefab = prefab, InitialNumber = 2 },
-				new PoolData { Name = "balls", Prefab = prefab, InitialNumber = 5 },
-				new PoolData { Name = "none", Prefab = prefab, InitialNumber = -1 },
-			});
-			scene.SetActive(true);
+				var scene = new GameObject("PoolManager");
+				scene.SetActive(false);
+				var added = scene.AddComponent<PoolManager>();
+				typeof(PoolManager).GetField("_toInstantiate", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(added, new[]
+				{
+					new PoolData { Name = "balls", Prefab = prefab, InitialNumber = 2 },
+					new PoolData { Name = "balls", Prefab = prefab, InitialNumber = 5 },
+					new PoolData { Name = "none", Prefab = prefab, InitialNumber = -1 },
+				});
+				scene.SetActive(true);
+				return added;
+			}
+			PoolManager manager = Scene();
 
 			Assert.That(PoolManager.Instance, Is.SameAs(manager));
 			Assert.That(manager["balls"].StoredInstancesCount, Is.EqualTo(2), "the first of two pools of one name wins");
@@ -154,6 +160,13 @@ namespace OneBitClicker.Tests
 			Assert.That((balls.StoredInstancesCount, balls.UsedInstancesCount), Is.EqualTo((0, 0)));
 			Assert.That(manager["balls"], Is.Null);
 			Assert.That(manager.Destroy("balls"), Is.False);
+
+			// A manager that wakes after the first is destroyed, as in the next scene, makes its own pools.
+			UnityEngine.Object.Destroy(manager.gameObject);
+			Host.Frame(0f);
+			PoolManager next = Scene();
+			Assert.That(PoolManager.Instance, Is.SameAs(next));
+			Assert.That(next["balls"].StoredInstancesCount, Is.EqualTo(2));
 		}
 	}
 }

@@ -21,6 +21,19 @@ namespace UnityEngine
 		public HideFlags hideFlags { get; set; }
 
 		/// <summary>
+		/// As in Unity, an object that has been destroyed compares equal to null.
+		/// </summary>
+		internal virtual bool Destroyed => false;
+
+		public static bool operator ==(Object a, Object b) => a is null || b is null ? (a ?? b)?.Destroyed != false : ReferenceEquals(a, b);
+
+		public static bool operator !=(Object a, Object b) => !(a == b);
+
+		public override bool Equals(object other) => ReferenceEquals(this, other);
+
+		public override int GetHashCode() => base.GetHashCode();
+
+		/// <summary>
 		/// Copies the object with its components and children; the copy is named "X(Clone)".
 		/// </summary>
 		public static GameObject Instantiate(GameObject original)
@@ -71,6 +84,7 @@ namespace UnityEngine
 
 		internal readonly List<Component> Components = new List<Component>();
 		private bool _activeSelf = true;
+		private bool _destroyed;
 
 		public GameObject(string name)
 		{
@@ -82,6 +96,8 @@ namespace UnityEngine
 		public Transform transform => (Transform) Components[0];
 
 		public GameObject gameObject => this;
+
+		internal override bool Destroyed => _destroyed;
 
 		public bool activeSelf => _activeSelf;
 
@@ -188,6 +204,7 @@ namespace UnityEngine
 						behaviour.Call("OnDestroy");
 					}
 					All.Remove(destroyed);
+					destroyed._destroyed = true;
 				}
 			}
 			ToDestroy.Clear();
@@ -230,6 +247,8 @@ namespace UnityEngine
 		public GameObject gameObject { get; internal set; }
 
 		public Transform transform => gameObject.transform;
+
+		internal override bool Destroyed => gameObject?.Destroyed == true;
 
 		public override string name
 		{

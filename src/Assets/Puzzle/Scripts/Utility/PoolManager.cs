@@ -17,10 +17,10 @@ namespace Assets.Puzzle.Scripts.Utility
         /// </summary>
         private static PoolManager _poolManager;
         /// <summary>
-        /// This flag is static while _pools is not. If the first manager is destroyed, a later
-        /// instance will skip Init and leave _pools null.
+        /// Per manager, like _pools, so a manager that wakes after the first is destroyed makes
+        /// its own pools.
         /// </summary>
-        private static bool _initialized;
+        private bool _initialized;
 
         [SerializeField]
         private PoolData[] _toInstantiate;
@@ -177,7 +177,7 @@ namespace Assets.Puzzle.Scripts.Utility
         #endregion
 
         /// <summary>
-        /// Runs once per process. Duplicate names in _toInstantiate are skipped with a warning, and
+        /// Runs once per manager. Duplicate names in _toInstantiate are skipped with a warning, and
         /// the first entry wins.
         /// </summary>
         private PoolManager Init() {
