@@ -3,6 +3,7 @@ using System.IO;
 using NUnit.Framework;
 using OneBitClicker.Scripts.Logic;
 using UnityEngine;
+using UnityHost;
 
 /// <summary>
 /// The game's singletons live as long as the process, so the in-process tests share one data
@@ -134,6 +135,40 @@ namespace OneBitClicker.Tests
 			Assert.That(resource.IncreaseBy(-2).Value, Is.EqualTo(3));
 			Assert.That(resource.DecreaseBy(5).Value, Is.EqualTo(3), "only what was there is taken");
 			Assert.That(resource.Value, Is.EqualTo(0));
+		}
+	}
+
+	public class WebSaveTests
+	{
+		[Test]
+		public void AWebBuildKeepsItsSaveInPlayerPrefsAndTheResetRemovesIt()
+		{
+			Application.isWebPlayer = true;
+			try
+			{
+				GameProgress progress = GameProgress.Instance;
+				Resource food = ResourceManager.Instance.Get(ResourceTypes.Food);
+				food.IncreaseBy(7.5f);
+				// The autosave runs once a second.
+				for (int frame = 0; frame < 12; frame++)
+				{
+					Host.Frame(0.1f);
+				}
+				Assert.That(GameProgress.HasUserData);
+
+				// Loaded again, as on the next start.
+				UnityEngine.Object.Destroy(progress.gameObject);
+				Host.Frame(0f);
+				GameProgress.Instance.Load(out Resource[] resources);
+				Assert.That(resources[(int) ResourceTypes.Food].Value, Is.EqualTo(food.Value));
+
+				GameProgress.ResetGameState(true);
+				Assert.That(GameProgress.HasUserData, Is.False);
+			}
+			finally
+			{
+				Application.isWebPlayer = false;
+			}
 		}
 	}
 }

@@ -75,7 +75,10 @@ namespace UnityEngine
 
 		public static int targetFrameRate { get; set; } = -1;
 
-		public static bool isWebPlayer => false;
+		/// <summary>
+		/// False, as on the desktop; a test sets it to run the web build's branches.
+		/// </summary>
+		public static bool isWebPlayer { get; set; }
 
 		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 
@@ -113,6 +116,8 @@ namespace UnityEngine
 		public static string GetString(string key) => Prefs.TryGetValue(key, out string value) ? value : string.Empty;
 
 		public static void SetString(string key, string value) => Prefs[key] = value;
+
+		public static void DeleteKey(string key) => Prefs.Remove(key);
 
 		public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Prefs));
 	}

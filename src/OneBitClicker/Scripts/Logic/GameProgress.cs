@@ -49,8 +49,15 @@ namespace OneBitClicker.Scripts.Logic
 			}
 			if (HasUserData)
 			{
-				// Deletes only the file, so on web builds the PlayerPrefs entry stays.
-				File.Delete(UserDataFilePath);
+				// Web builds drop the PlayerPrefs entry, other builds the file.
+				if (Application.isWebPlayer)
+				{
+					PlayerPrefs.DeleteKey("__pd");
+				}
+				else
+				{
+					File.Delete(UserDataFilePath);
+				}
 			}
 		}
 
@@ -154,7 +161,7 @@ namespace OneBitClicker.Scripts.Logic
 					if (Application.isWebPlayer)
 					{
 						var text = PlayerPrefs.GetString("__pd");
-						buffer = Encoding.Default.GetBytes(text);
+						buffer = Convert.FromBase64String(text);
 					}
 					else
 					{
@@ -190,7 +197,8 @@ namespace OneBitClicker.Scripts.Logic
 				);
 				if (Application.isWebPlayer)
 				{
-					PlayerPrefs.SetString("__pd", Encoding.Default.GetString(buffer));
+					// PlayerPrefs holds text, so the encrypted bytes are kept as Base64.
+					PlayerPrefs.SetString("__pd", Convert.ToBase64String(buffer));
 				}
 				else
 				{
