@@ -10,7 +10,7 @@ namespace OneBitClicker.Scripts.Logic {
 		[SerializeField]
 		private BonusGame _bonusGame;
 		[SerializeField, Tooltip("base address of update.php and highscore.php")]
-		private string _serverUrl = "http://www.highscores.example/logging/kc/";
+		private string _serverUrl = "https://www.highscores.example/logging/kc/";
 		private string _id;
 		private ResourceManager _resourceManager;
 		private ToolsManager _toolsManager;
