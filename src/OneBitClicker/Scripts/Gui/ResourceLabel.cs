@@ -63,9 +63,8 @@ namespace OneBitClicker.Scripts.Gui
 			}
 
 			Vector2 size = _rectTransform.sizeDelta;
-			// Sized from the text shown before this call, so the width lags one update behind a
-			// new number.
-			size.x = _number.text.Length * 50;
+			// Sized from the number about to be shown.
+			size.x = number.ToString().Length * 50;
 			_rectTransform.sizeDelta = size;
 
 			if (_costLabel != null)

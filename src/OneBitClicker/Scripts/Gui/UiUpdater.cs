@@ -59,15 +59,15 @@ namespace OneBitClicker.Scripts.Gui
 				Mathf.FloorToInt(resourceManager.Get(ResourceTypes.Population).Value),
 			};
 
-			// Plays a resource's particles only when its whole count rises; a drop just lowers
-			// nothing and is not tracked.
+			// Plays a resource's particles only when its whole count rises; a drop is tracked too,
+			// so the next gain after spending plays them.
 			for (int i = 0; i < 4; ++i)
 			{
 				if (_counter[i] < values[i])
 				{
 					_resourceParticles[i].Play();
-					_counter[i] = values[i];
 				}    
+				_counter[i] = values[i];
 			}
 		
 			_foodCountLabel.Value = values[0];
