@@ -38,7 +38,7 @@ namespace Assets.Puzzle.Scripts.Utility {
         /// <summary>
         /// GameObjects in use, which currently leave outside Pool.
         /// </summary>
-        public IEnumerable<GameObject> InUseElements { get { return new ScorableChainToGameObjectEnumerable(_inUseRef); } }
+        public IEnumerable<GameObject> InUseElements { get { return new StorableChainToGameObjectEnumerable(_inUseRef); } }
 
         /// <summary>
         /// Create Pool.
@@ -245,16 +245,16 @@ namespace Assets.Puzzle.Scripts.Utility {
         /// <summary>
         /// Lazy view of the in-use chain, taken from the head at the moment InUseElements is read.
         /// </summary>
-        private class ScorableChainToGameObjectEnumerable : IEnumerable<GameObject>
+        private class StorableChainToGameObjectEnumerable : IEnumerable<GameObject>
         {
             private readonly Storable _storable;
 
-            public ScorableChainToGameObjectEnumerable(Storable storable) {
+            public StorableChainToGameObjectEnumerable(Storable storable) {
                 _storable = storable;
             }
 
             public IEnumerator<GameObject> GetEnumerator() {
-                return new ScorableChainToGameObjectEnumerator(_storable);
+                return new StorableChainToGameObjectEnumerator(_storable);
             }
 
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
@@ -263,12 +263,12 @@ namespace Assets.Puzzle.Scripts.Utility {
             }
         }
 
-        private class ScorableChainToGameObjectEnumerator : IEnumerator<GameObject>
+        private class StorableChainToGameObjectEnumerator : IEnumerator<GameObject>
         {
             private Storable _storable;
             private Storable _current;
 
-            public ScorableChainToGameObjectEnumerator(Storable storable) {
+            public StorableChainToGameObjectEnumerator(Storable storable) {
                 _storable = storable;
             }
 
