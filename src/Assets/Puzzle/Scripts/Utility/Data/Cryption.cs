@@ -53,10 +53,10 @@ namespace Assets.Puzzle.Scripts.Utility.Data
         public static byte[] Decrypt(byte[] packedData) {
             byte[] data;
             using (var reader = new BinaryReader(new MemoryStream(packedData))) {
-                int encryptedKeyLen = reader.ReadInt32();
-                byte[] encryptedKey = reader.ReadBytes(encryptedKeyLen);
-                int encryptedIvLen = reader.ReadInt32();
-                byte[] encryptedIv = reader.ReadBytes(encryptedIvLen);
+                int keyLen = reader.ReadInt32();
+                byte[] key = reader.ReadBytes(keyLen);
+                int ivLen = reader.ReadInt32();
+                byte[] iv = reader.ReadBytes(ivLen);
                 int cipherLen = reader.ReadInt32();
                 byte[] cipher = reader.ReadBytes(cipherLen);
                 if (cipher.Length < cipherLen) {
@@ -64,8 +64,8 @@ namespace Assets.Puzzle.Scripts.Utility.Data
                 }
 
                 using (var myRijndael = new RijndaelManaged()) {
-                    myRijndael.Key = encryptedKey;
-                    myRijndael.IV = encryptedIv;
+                    myRijndael.Key = key;
+                    myRijndael.IV = iv;
 
                     data = DecryptBytes(myRijndael, cipher);
                 }
