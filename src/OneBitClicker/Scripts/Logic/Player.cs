@@ -70,8 +70,8 @@ namespace OneBitClicker.Scripts.Logic
 			{
 				_clickCounter++;
 				// Converts the current max lifetime into game years.
-				var minMaxTime = _maxLifeTime / _minYearsInRealTime * _minYears;
-				var targetClicks = minMaxTime * _clicksInAYear * _clicksPerLife;
+				var maxLifeYears = _maxLifeTime / _minYearsInRealTime * _minYears;
+				var targetClicks = maxLifeYears * _clicksInAYear * _clicksPerLife;
 				// Lifetime grows linearly with clicks until the target count is reached, then
 				// stays at the maximum.
 				var lerp = _clickCounter < targetClicks
@@ -83,12 +83,12 @@ namespace OneBitClicker.Scripts.Logic
 
 		private void Update()
 		{
-			var minMaxTime = _maxLifeTime / _minYearsInRealTime * _minYears;
+			var maxLifeYears = _maxLifeTime / _minYearsInRealTime * _minYears;
 			_lifeTime += Time.deltaTime;
 
 			var progress = _lifeTime / _maxLifeTime;
 			// Progress is mapped onto game years; e.g. progress 0.5 of 60 years gives 30 years.
-			var year = progress * minMaxTime;
+			var year = progress * maxLifeYears;
 			_years = Mathf.FloorToInt(year);
 			_days = Mathf.FloorToInt((year - _years) * 365);
 
