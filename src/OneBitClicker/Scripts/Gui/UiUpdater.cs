@@ -61,7 +61,7 @@ namespace OneBitClicker.Scripts.Gui
 
 			// Plays a resource's particles only when its whole count rises; a drop is tracked too,
 			// so the next gain after spending plays them.
-			for (int i = 0; i < 4; ++i)
+			for (int i = 0; i < values.Length; ++i)
 			{
 				if (_counter[i] < values[i])
 				{
